@@ -33,6 +33,7 @@ namespace WpfApplication19
             ComboBoxItem defItem = new ComboBoxItem();
             defItem.Tag = "None";
             defItem.Content = "Select COM Port";
+            COMPorts.Items.Add(defItem);
 
             Dictionary<string, string> portnames = Utils.BuildPortNameHash(SerialPort.GetPortNames());
             foreach (var port in portnames)
@@ -162,8 +163,8 @@ namespace WpfApplication19
         }
 
         /// <summary>
-        /// The using block closes the connection after the test. Only SqlException is turned into a
-        /// message here.
+        /// The using block closes the connection after the test. A failed open or a malformed or
+        /// empty connection string is turned into a message here.
         /// </summary>
         private void testConnection(String cs)
         {
@@ -177,6 +178,14 @@ namespace WpfApplication19
                     MessageBox.Show("Connectoin Success!!");
                  }
                 catch (SqlException ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
+                catch (ArgumentException ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
+                catch (InvalidOperationException ex)
                 {
                     MessageBox.Show(ex.Message);
                 }
@@ -198,13 +207,17 @@ namespace WpfApplication19
         }
 
         /// <summary>
-        /// Parsing runs before the try, so an empty port or setting box throws rather than showing
-        /// the fail message.
+        /// No selected port, or an empty setting box, shows the fail message.
         /// </summary>
         private void portTest_Click(object sender, RoutedEventArgs e)
         {
             bool isError = false;
             ComboBoxItem item = (ComboBoxItem) COMPorts.SelectedItem;
+            if (item == null)
+            {
+                MessageBox.Show("Open Port Fail");
+                return;
+            }
             comport.PortName = item.Tag.ToString();
 
             // comport is reused across clicks, so these lines print the values left by the
@@ -214,15 +227,15 @@ namespace WpfApplication19
             Console.WriteLine("stb: {0}", comport.StopBits);
             Console.WriteLine("par: {0}", comport.Parity);
 
-            comport.BaudRate = Int32.Parse(baudRate.Text);
-            comport.DataBits = Int32.Parse(dataBits.Text);
-            // Enum.Parse relies on the XAML item texts matching the StopBits and Parity member
-            // names exactly.
-            comport.StopBits = (StopBits)Enum.Parse(typeof(StopBits), stopBits.Text);
-            comport.Parity = (Parity)Enum.Parse(typeof(Parity), parity.Text);
-
             try
             {
+                comport.BaudRate = Int32.Parse(baudRate.Text);
+                comport.DataBits = Int32.Parse(dataBits.Text);
+                // Enum.Parse relies on the XAML item texts matching the StopBits and Parity member
+                // names exactly.
+                comport.StopBits = (StopBits)Enum.Parse(typeof(StopBits), stopBits.Text);
+                comport.Parity = (Parity)Enum.Parse(typeof(Parity), parity.Text);
+
                 // Opening and closing at once only proves the port opens with these settings. No
                 // data is sent.
                 comport.Open();
@@ -239,6 +252,10 @@ namespace WpfApplication19
                 isError = true;
             }
             catch (ArgumentException)
+            {
+                isError = true;
+            }
+            catch (FormatException)
             {
                 isError = true;
             }
