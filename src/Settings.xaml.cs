@@ -57,19 +57,15 @@ namespace WpfApplication19
             transDbCs.Text = Utils.getSetting("tranDbCS");
             productionDbCS.Text = Utils.getSetting("productionDbCS");
 
-            String _br = Utils.getSetting("baudRate");
-            String _dataBits = Utils.getSetting("dataBits");
-            String _stopBits = Utils.getSetting("stopBits");
-            String _parity = Utils.getSetting("parity");
             // The stored value must parse as an int, or init throws.
             _currentMachine = Convert.ToInt32( Utils.getSetting("currentMachine"));
 
             // Matching is by item text. A stored value that is not in the XAML list leaves the box
             // unselected.
-            setSelectBox(_br, baudRate);
-            setSelectBox(_dataBits, dataBits);
-            setSelectBox(_stopBits, stopBits);
-            setSelectBox(_parity, parity);
+            setSelectBox(Utils.getSetting("baudRate"), baudRate);
+            setSelectBox(Utils.getSetting("dataBits"), dataBits);
+            setSelectBox(Utils.getSetting("stopBits"), stopBits);
+            setSelectBox(Utils.getSetting("parity"), parity);
 
             initMachineList();
         }
@@ -247,7 +243,7 @@ namespace WpfApplication19
             {
                 isError = true;
             }
-            catch (System.IO.IOException)
+            catch (IOException)
             {
                 isError = true;
             }
