@@ -105,9 +105,7 @@ namespace WpfApplication19 {
         {
             SqlConnection con = new SqlConnection();
 
-            String cs = getSetting(configType);
-
-            con.ConnectionString = cs;
+            con.ConnectionString = getSetting(configType);
             con.Open();
 
             return con;
@@ -116,9 +114,7 @@ namespace WpfApplication19 {
         {
             SqlCeConnection con = new SqlCeConnection();
 
-            String cs = getSetting(configType);
-
-            con.ConnectionString = cs;
+            con.ConnectionString = getSetting(configType);
             con.Open();
 
             return con;
@@ -134,9 +130,7 @@ namespace WpfApplication19 {
 
             command.CommandText = sql;
             Console.WriteLine(sql);
-            SqlDataReader reader = command.ExecuteReader();
-
-            return reader;
+            return command.ExecuteReader();
         }
 
         public static SqlCeDataReader Query(SqlCeConnection connection, String sql)
@@ -145,9 +139,7 @@ namespace WpfApplication19 {
 
             command.CommandText = sql;
             Console.WriteLine(sql);
-            SqlCeDataReader reader = command.ExecuteReader();
-
-            return reader;
+            return command.ExecuteReader();
         }
     }
 }
